@@ -50,9 +50,9 @@ namespace IpetronikDemo
 
             try
             {
-                FileStream fileStream =
+                using FileStream fileStream =
                     new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                StreamReader streamReader = new StreamReader(fileStream, System.Text.Encoding.GetEncoding("windows-1252"));
+                using StreamReader streamReader = new StreamReader(fileStream, System.Text.Encoding.GetEncoding("windows-1252"));
 
                 string nameLine = null;
                 string line;

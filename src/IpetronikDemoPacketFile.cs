@@ -19,10 +19,9 @@ namespace IpetronikDemo
             // maxDoubleValue entries.
             doubleValueList = new List<double>(maxDoubleValue * 10);
 
-            // Min and max start at 1000000 and -1000000, so a display range only shrinks to the
-            // data if values fall inside these bounds.
-            doubleValueMin = 1000000;
-            doubleValueMax = -1000000;
+            // Min and max start at the widest bounds, so the first value sets both.
+            doubleValueMin = Double.MaxValue;
+            doubleValueMax = Double.MinValue;
         }
 
         public void InitAfterLoad()
@@ -85,8 +84,12 @@ namespace IpetronikDemo
                         bytes[index++] = b;
                 }
                 malNode.SetParameter("dataString", Convert.ToBase64String(bytes));
-                ((IMalChannel)malNode).DisplayMin = doubleValueMin;
-                ((IMalChannel)malNode).DisplayMax = doubleValueMax;
+                // Without values the channel keeps its display range.
+                if (doubleValueList.Count > 0)
+                {
+                    ((IMalChannel)malNode).DisplayMin = doubleValueMin;
+                    ((IMalChannel)malNode).DisplayMax = doubleValueMax;
+                }
             }
             catch (Exception e)
             {

@@ -41,6 +41,7 @@ namespace IpetronikDemo.Tests
             Assert.Equal(new[] { 2, double.NaN, 4 }, Program.ReadValues(speed));
             Assert.Equal((-3, 2.25), (temp.DisplayMin, temp.DisplayMax));
             Assert.Equal((2, 4), (speed.DisplayMin, speed.DisplayMax));
+            File.Open(Path.Combine(folder, "table.csv"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]
