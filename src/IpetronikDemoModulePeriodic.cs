@@ -13,7 +13,7 @@ namespace IpetronikDemo
     /// </summary>
     public class IpetronikDemoModulePeriodic : IMalNodeExtension
     {
-        private IMalNode malNode ;
+        private IMalNode malNode;
 
         #region IMalNodeExtension
 
@@ -92,7 +92,7 @@ namespace IpetronikDemo
 
 
                 // remove not needed "
-                nameLine = nameLine.Replace('"'.ToString(), string.Empty);
+                nameLine = nameLine.Replace("\"", string.Empty);
 
                 // verify column delimiter
                 char[] cdelimiter = new char[1];
@@ -145,7 +145,7 @@ namespace IpetronikDemo
                         break;
 
                     // remove not needed "
-                    dataHeaderLine = dataHeaderLine.Replace('"'.ToString(), string.Empty);
+                    dataHeaderLine = dataHeaderLine.Replace("\"", string.Empty);
 
                     string[] data = dataHeaderLine.Split(cdelimiter);
 
