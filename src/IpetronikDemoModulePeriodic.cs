@@ -121,17 +121,17 @@ namespace IpetronikDemo
 
 
                 // create file
-                IpetronikDemoPacketFile[] spFiles = new IpetronikDemoPacketFile[fileNames.Length];
+                IpetronikDemoPacketFile[] packetFiles = new IpetronikDemoPacketFile[fileNames.Length];
                 for (int i = 0; i < fileNames.Length; i++)
                 {
                     string name = fileNames[i];
                     // Empty names and names containing .X get no channel, but keep their slot so
-                    // column i still maps to spFiles[i].
+                    // column i still maps to packetFiles[i].
                     if (!string.IsNullOrEmpty(name) && !name.Contains(".X"))
                     {
-                        spFiles[i] = malNode.AddComponent("File").Extension as IpetronikDemoPacketFile;
-                        if (spFiles[i] != null)
-                            spFiles[i].MalNode.Name = name;
+                        packetFiles[i] = malNode.AddComponent("File").Extension as IpetronikDemoPacketFile;
+                        if (packetFiles[i] != null)
+                            packetFiles[i].MalNode.Name = name;
                     }
                 }
 
@@ -151,7 +151,7 @@ namespace IpetronikDemo
 
                     for (int i = 0; i < fileNames.Length; i++)
                     {
-                        if (spFiles[i] != null)
+                        if (packetFiles[i] != null)
                         {
                             // Decimal commas become points before invariant parsing, e.g. 1,5
                             // reads as 1.5; with comma as delimiter the comma is already gone.
@@ -160,7 +160,7 @@ namespace IpetronikDemo
                             if (!Double.TryParse(d, NumberStyles.Float, CultureInfo.InvariantCulture, out double doubleValue))
                                 doubleValue = Double.NaN;
 
-                            spFiles[i].AddValue(doubleValue);
+                            packetFiles[i].AddValue(doubleValue);
                         }
                     }
 
@@ -169,10 +169,10 @@ namespace IpetronikDemo
                 }
 
                 // convert all values
-                foreach (IpetronikDemoPacketFile spFile in spFiles)
+                foreach (IpetronikDemoPacketFile packetFile in packetFiles)
                 {
-                    if (spFile != null)
-                        spFile.ConvertValues();
+                    if (packetFile != null)
+                        packetFile.ConvertValues();
                 }
 
                 return string.Empty;
