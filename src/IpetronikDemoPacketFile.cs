@@ -74,13 +74,9 @@ namespace IpetronikDemo
                 byte[] bytes = new byte[doubleValueList.Count * 8];
                 int index = 0;
 
-                byte[] byteValue = new byte[8];
                 foreach (double value in doubleValueList)
                 {
-                    double doubleValue = value;
-                    byteValue = BitConverter.GetBytes(doubleValue);
-
-                    foreach (byte b in byteValue)
+                    foreach (byte b in BitConverter.GetBytes(value))
                         bytes[index++] = b;
                 }
                 malNode.SetParameter("dataString", Convert.ToBase64String(bytes));
